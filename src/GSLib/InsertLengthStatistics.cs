@@ -1,0 +1,37 @@
+using System;
+
+namespace GardaNix.GSLib
+{
+    public class InsertLengthStatistics
+    {
+        public int numDi = 0;
+        public int minDi = Int32.MaxValue;   //the size can be negative
+        public int maxDi = 0;
+        public double sumDi = 0.0;
+
+        public InsertLengthStatistics()
+        {
+
+        }
+
+        public void Add(int distance)
+        {
+            numDi++;
+
+            if (maxDi < distance) maxDi = distance; if (minDi > distance) minDi = distance;
+            double iscast = distance;
+            sumDi += iscast;
+
+        }
+
+        public int Distance
+        {
+            get
+            {
+                if (numDi == 0)
+                    return 0;
+                return (int)(sumDi / numDi);
+            }
+        }
+    }
+}
