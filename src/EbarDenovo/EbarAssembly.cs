@@ -327,7 +327,7 @@ namespace GardaNix.EbarDenovo
                                 string readStr = cache.GetReadString(readID);
                                 if (readStr.Length >= strContig.Length )
                                 {
-                                    bool bNoAmbg = EbarUtility.NoUnknownNucleotide(readStr,0,strContig.Length-readStr.Length); ;
+                                    bool bNoAmbg = EbarUtility.NoUnknownNucleotide(readStr,0,readStr.Length - strContig.Length); ;
                                     if(!bNoAmbg)
                                     {
                                         continue;

@@ -1,0 +1,6 @@
+namespace GardaNix.GSLib
+{
+    public interface IReadIndex2
+    {
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using GardaNix.EbarDenovo;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GardaNix.EbarDenovo.Tests
+{
+    /// <summary>
+    /// A random genome and a paired-end library drawn from it, in a folder of its own that is the
+    /// current folder while the program runs.
+    /// </summary>
+    public class Library : IDisposable
+    {
+        public readonly string Dir;
+        public readonly string Genome;
+        private readonly string oldDir;
+
+        public Library(int genomeLength = 3000, int seed = 11, bool forwardOnly = false, string ext = "fq")
+        {
+            Random rnd = new Random(seed);
+            Genome = new string(Enumerable.Range(0, genomeLength).Select(i => "ACGT"[rnd.Next(4)]).ToArray());
+            Dir = Path.Combine(Path.GetTempPath(), "ebar-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Dir);
+            oldDir = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Dir);
+
+            var reads1 = new StringBuilder();
+            var reads2 = new StringBuilder();
+            int readLen = 100, pairs = genomeLength * 40 / (2 * readLen);
+            for (int i = 0; i < pairs; i++)
+            {
+                int fragLen = 280 + rnd.Next(41);
+                int pos = rnd.Next(genomeLength - fragLen);
+                string frag = Genome.Substring(pos, fragLen);
+                if (!forwardOnly && rnd.Next(2) == 0)
+                    frag = EbarUtility.ReverseComplement(frag);
+                AddRecord(reads1, ext, i, frag.Substring(0, readLen));
+                AddRecord(reads2, ext, i, EbarUtility.ReverseComplement(frag.Substring(fragLen - readLen)));
+            }
+            File.WriteAllText("r_1." + ext, reads1.ToString());
+            File.WriteAllText("r_2." + ext, reads2.ToString());
+        }
+
+        public static void AddRecord(StringBuilder sb, string ext, int i, string seq)
+        {
+            if (ext == "fq")
+                sb.Append($"@r{i}\n{seq}\n+\n{new string('I', seq.Length)}\n");
+            else
+                sb.Append($">r{i}\n{seq}\n");
+        }
+
+        public static List<string> Contigs(string fastaFile)
+        {
+            return File.ReadAllLines(fastaFile).Where(l => l.Length > 0 && l[0] != '>').ToList();
+        }
+
+        /// <summary>Runs the program; asserts its contigs stand in the genome or its reverse complement.</summary>
+        public List<string> Assemble(params string[] args)
+        {
+            Program.Main(args);
+            string outFile = args[Array.IndexOf(args, "-o") + 1];
+            List<string> contigs = Contigs(outFile);
+            string rc = EbarUtility.ReverseComplement(Genome);
+            Assert.NotEmpty(contigs);
+            Assert.All(contigs, c => Assert.True(Genome.Contains(c) || rc.Contains(c)));
+            return contigs;
+        }
+
+        public void Dispose()
+        {
+            Directory.SetCurrentDirectory(oldDir);
+            Directory.Delete(Dir, true);
+        }
+    }
+}
