@@ -43,11 +43,15 @@ namespace GardaNix.EbarDenovo
         public bool Build()
         {
             dh.listReadSource = paras.listReadSource;
-            paras.bUpdateIndex = true;
+            paras.bUpdateIndex = !paras.bValidStoredZipFile;
 
             string msg = "Scan reads (Bulks of 100000 spots) ...";
             writer.WriteLine(msg);
-            if (paras.bDirectional)
+            if (paras.bValidStoredZipFile)
+            {
+                LoadIndex();
+            }
+            else if (paras.bDirectional)
             {
                 BuildReadMapDirectional();
             }
@@ -72,6 +76,11 @@ namespace GardaNix.EbarDenovo
                 msg = "No valid reads";
                 writer.Write(msg);
                 return false;
+            }
+
+            if (paras.bSave || paras.NeedSaveIndex())
+            {
+                SaveIndex();
             }
 
             msg = "Build indices        ...";
@@ -954,6 +963,96 @@ namespace GardaNix.EbarDenovo
             Array.Copy(rawRead, shift, newRawRead, 0, rawRead.Length - shift);
             return newRawRead;
         }
+        #region Stored index: read.txt (ordered reads), pair.txt (pair info), indx-k.txt (key file)
+
+        void SaveIndex()
+        {
+            writer.WriteLine("Save indices to: {0}", ShortFileName(paras.strDataFile));
+            PairMap mapPair = paras.bDirectional ? mapPairDirectional : mapPairMutual;
+            zipOutputStream = new ZipOutputStream(paras.strDataFile);
+            StreamWriter sw = new StreamWriter(zipOutputStream, System.Text.Encoding.ASCII, 65536, true);
+
+            zipOutputStream.PutNextEntry(paras.strReadFile);
+            for (int serialID = 1; serialID <= dh.readSet.SerialCount; serialID++)
+            {
+                sw.WriteLine(dh.readSet.GetCompactString(serialID).ToString());
+            }
+            sw.Flush();
+
+            zipOutputStream.PutNextEntry(paras.strPairFile);
+            foreach (PairInfo pi in mapPair.GetAllPairInfo())
+            {
+                sw.WriteLine("{0} {1} {2}", pi.readID1, pi.readID2, pi.Count);
+            }
+            sw.Flush();
+
+            zipOutputStream.PutNextEntry(paras.strIndxFile);
+            SaveKeyCounter(sw, "L", mdictKeyCounterLeft);
+            SaveKeyCounter(sw, "R", mdictKeyCounterRight);
+            sw.Flush();
+        }
+
+        void SaveKeyCounter(StreamWriter sw, string side, MultiDictionary mdictKeyCounter)
+        {
+            if (mdictKeyCounter == null)
+            {
+                return;
+            }
+            for (int t = 0; t < mdictKeyCounter.ClusterNum; t++)
+            {
+                foreach (KeyValuePair<int, int> kvp in mdictKeyCounter.dictKeyCounter[t])
+                {
+                    sw.WriteLine("{0} {1} {2}", side, kvp.Key, kvp.Value);
+                }
+            }
+        }
+
+        void LoadIndex()
+        {
+            writer.WriteLine("Loading from: {0}", ShortFileName(paras.strDataFile));
+            dh.readMap = new ReadMapMulti();
+            mdictKeyCounterLeft = new MultiDictionary();
+            mdictKeyCounterRight = paras.bDirectional ? new MultiDictionary() : null;
+            PairMap mapPair = paras.bDirectional ? mapPairDirectional : mapPairMutual;
+
+            zipInputStream = new ZipInputStream(paras.strDataFile);
+            ZipEntry entry;
+            while ((entry = zipInputStream.GetNextEntry()) != null)
+            {
+                StreamReader sr = new StreamReader(zipInputStream, System.Text.Encoding.ASCII, false, 65536, true);
+                string line;
+                while ((line = sr.ReadLine()) != null)
+                {
+                    string[] fields = line.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
+                    if (entry.FileName == paras.strReadFile)
+                    {
+                        byte[] rawRead = System.Text.Encoding.ASCII.GetBytes(line);
+                        int cmpResult = CompareToRC(rawRead);
+                        int serialID = dh.readMap.MapTo(rawRead, cmpResult);
+                        if (cmpResult == 0)
+                        {
+                            dh.PutSelfRC(serialID);
+                        }
+                    }
+                    else if (entry.FileName == paras.strPairFile)
+                    {
+                        int ID1 = int.Parse(fields[0]), ID2 = int.Parse(fields[1]);
+                        mapPair.AddPair(ID1, ID2);
+                        mapPair.GetPairInfo(ID1, ID2).Count = int.Parse(fields[2]);
+                        dh.spotCount += int.Parse(fields[2]);
+                    }
+                    else if (entry.FileName == paras.strIndxFile)
+                    {
+                        MultiDictionary mdictKeyCounter = (fields[0] == "L") ? mdictKeyCounterLeft : mdictKeyCounterRight;
+                        mdictKeyCounter.Add(int.Parse(fields[1]), int.Parse(fields[2]));
+                    }
+                }
+            }
+            dh.pairCount = mapPair.MapCount;
+        }
+
+        #endregion
+
         public void Close()
         {
             if (zipInputStream != null)
