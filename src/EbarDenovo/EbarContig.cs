@@ -2986,7 +2986,7 @@ namespace GardaNix.EbarDenovo
                         break;
                 }
             }
-            if ( countError <= paras.indexLen/2 )
+            if ( countError < paras.indexLen/2 )
                 return false;
 
             // used for filter positions.
@@ -4352,7 +4352,6 @@ namespace GardaNix.EbarDenovo
                         }
                     }
 
-                    dh.SetReadUsed ( forsee );
                 }
             }
             #endregion

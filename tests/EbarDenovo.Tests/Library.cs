@@ -18,9 +18,10 @@ namespace GardaNix.EbarDenovo.Tests
     {
         public readonly string Dir;
         public readonly string Genome;
+        public readonly StringBuilder Reads1, Reads2;
         private readonly string oldDir;
 
-        public Library(int genomeLength = 3000, int seed = 11, bool forwardOnly = false, string ext = "fq")
+        public Library(int genomeLength = 3000, int seed = 11, bool forwardOnly = false, string ext = "fq", int chromosomes = 1)
         {
             Random rnd = new Random(seed);
             Genome = new string(Enumerable.Range(0, genomeLength).Select(i => "ACGT"[rnd.Next(4)]).ToArray());
@@ -29,21 +30,27 @@ namespace GardaNix.EbarDenovo.Tests
             oldDir = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(Dir);
 
-            var reads1 = new StringBuilder();
-            var reads2 = new StringBuilder();
+            Reads1 = new StringBuilder();
+            Reads2 = new StringBuilder();
             int readLen = 100, pairs = genomeLength * 40 / (2 * readLen);
             for (int i = 0; i < pairs; i++)
             {
                 int fragLen = 280 + rnd.Next(41);
-                int pos = rnd.Next(genomeLength - fragLen);
+                int chromosomeLength = genomeLength / chromosomes;
+                int pos = chromosomeLength * (i % chromosomes) + rnd.Next(chromosomeLength - fragLen);
                 string frag = Genome.Substring(pos, fragLen);
                 if (!forwardOnly && rnd.Next(2) == 0)
                     frag = EbarUtility.ReverseComplement(frag);
-                AddRecord(reads1, ext, i, frag.Substring(0, readLen));
-                AddRecord(reads2, ext, i, EbarUtility.ReverseComplement(frag.Substring(fragLen - readLen)));
+                AddRecord(Reads1, ext, i, frag.Substring(0, readLen));
+                AddRecord(Reads2, ext, i, EbarUtility.ReverseComplement(frag.Substring(fragLen - readLen)));
             }
-            File.WriteAllText("r_1." + ext, reads1.ToString());
-            File.WriteAllText("r_2." + ext, reads2.ToString());
+            WriteReads(ext);
+        }
+
+        public void WriteReads(string ext = "fq")
+        {
+            File.WriteAllText("r_1." + ext, Reads1.ToString());
+            File.WriteAllText("r_2." + ext, Reads2.ToString());
         }
 
         public static void AddRecord(StringBuilder sb, string ext, int i, string seq)
