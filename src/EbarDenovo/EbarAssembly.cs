@@ -727,6 +727,7 @@ namespace GardaNix.EbarDenovo
             writer.WriteContig(contigSerial, outString, remark);
             writer.WriteContigCsv(contigSerial, contig.groupID,
                 outString.Length, contig.startID, contig.CountReads());
+            OutputAlignment(contig, contigSerial, outString);
 
             if (paras.bVerbose == false)
             {
@@ -739,6 +740,90 @@ namespace GardaNix.EbarDenovo
             if (statistics.insertSizeCounterGlobal == null)
             {
                 statistics.insertSizeCounterGlobal = contig.sizeCounter;
+            }
+        }
+
+        private bool WithinContig(EbarContig contig, int pos, int len)
+        {
+            return pos < contig.endPosLeft + contig.Length && pos + len > contig.endPosLeft;
+        }
+
+        private void WriteAce(string fileName, int contigSerial, string outString,
+            List<KeyValuePair<string, int>> listAF, List<string> listRD)
+        {
+            SimpleAceWriter ace = new SimpleAceWriter(fileName);
+            ace.WriteRecordAS(1, listAF.Count);
+            ace.WriteRecordCO(contigSerial, outString, listAF.Count);
+            ace.WriteRecordBQ(outString.Length);
+            foreach (KeyValuePair<string, int> af in listAF)
+            {
+                ace.WriteRecordAF(af.Key, af.Value);
+            }
+            ace.WriteLine();
+            for (int i = 0; i < listAF.Count; i++)
+            {
+                ace.WriteRecordRD(listAF[i].Key, listRD[i]);
+            }
+            ace.Close();
+        }
+
+        // ACE alignments of the contig's reads and pairs, and its per-base coverage (-A)
+        private void OutputAlignment(EbarContig contig, int contigSerial, string outString)
+        {
+            List<KeyValuePair<int, int>> listRead = new List<KeyValuePair<int, int>>();
+            foreach (KeyValuePair<int, int> pair in contig.readAlignedPool)
+            {
+                if (WithinContig(contig, pair.Value, dh.GetReadLength(pair.Key)))
+                {
+                    listRead.Add(pair);
+                }
+            }
+            listRead.Sort(rlc);
+
+            if (paras.bOutputACE)
+            {
+                List<KeyValuePair<string, int>> listAF = new List<KeyValuePair<string, int>>();
+                List<string> listRD = new List<string>();
+                foreach (KeyValuePair<int, int> pair in listRead)
+                {
+                    listAF.Add(new KeyValuePair<string, int>(string.Format("R{0}", pair.Key), pair.Value - contig.endPosLeft + 1));
+                    listRD.Add(dh.GetRead(pair.Key).ToString());
+                }
+                WriteAce(paras.GetAceReadFilePath(contigSerial), contigSerial, outString, listAF, listRD);
+
+                List<ReadPairPosition> listPair = new List<ReadPairPosition>(contig.listFoundPairs);
+                listPair.Sort(rpc);
+                listAF.Clear();
+                listRD.Clear();
+                foreach (ReadPairPosition rpp in listPair)
+                {
+                    if (WithinContig(contig, rpp.position1, rpp.length1) && WithinContig(contig, rpp.position2, rpp.length2))
+                    {
+                        string tag = contig.ReadPairToTag(rpp.readID1, rpp.readID2);
+                        listAF.Add(new KeyValuePair<string, int>(tag + "/1", rpp.position1 - contig.endPosLeft + 1));
+                        listRD.Add(dh.GetRead(rpp.readID1).ToString());
+                        listAF.Add(new KeyValuePair<string, int>(tag + "/2", rpp.position2 - contig.endPosLeft + 1));
+                        listRD.Add(dh.GetRead(rpp.readID2).ToString());
+                    }
+                }
+                WriteAce(paras.GetAcePairFilePath(contigSerial), contigSerial, outString, listAF, listRD);
+            }
+
+            if (paras.bOutputCoverage)
+            {
+                int[] arrCoverage = new int[outString.Length];
+                foreach (KeyValuePair<int, int> pair in listRead)
+                {
+                    int start = Math.Max(pair.Value - contig.endPosLeft, 0);
+                    int end = Math.Min(pair.Value - contig.endPosLeft + dh.GetReadLength(pair.Key), outString.Length);
+                    for (int i = start; i < end; i++)
+                    {
+                        arrCoverage[i]++;
+                    }
+                }
+                SimpleCoverageWriter coverageWriter = new SimpleCoverageWriter(paras.GetCoverageFilePath(contigSerial));
+                coverageWriter.WriteCoverage(arrCoverage);
+                coverageWriter.Close();
             }
         }
 

@@ -107,15 +107,31 @@ namespace GardaNix.EbarDenovo
     {
     }
 
-    public class ReadLocationComparer
+    /// <summary>
+    /// Aligned reads (readID, position) by position.
+    /// </summary>
+    public class ReadLocationComparer : IComparer<KeyValuePair<int, int>>
     {
+        public int Compare(KeyValuePair<int, int> x, KeyValuePair<int, int> y)
+        {
+            if (x.Value != y.Value)
+                return x.Value.CompareTo(y.Value);
+            return x.Key.CompareTo(y.Key);
+        }
     }
 
     public class PairedAceReadComparer
     {
     }
 
-    public class ReadPairCenterComparer
+    /// <summary>
+    /// Read pairs by the centre of the span they cover.
+    /// </summary>
+    public class ReadPairCenterComparer : IComparer<ReadPairPosition>
     {
+        public int Compare(ReadPairPosition x, ReadPairPosition y)
+        {
+            return (x.position1 + x.position2 + x.length2).CompareTo(y.position1 + y.position2 + y.length2);
+        }
     }
 }
