@@ -963,6 +963,7 @@ namespace GardaNix.EbarDenovo
             Array.Copy(rawRead, shift, newRawRead, 0, rawRead.Length - shift);
             return newRawRead;
         }
+
         #region Stored index: read.txt (ordered reads), pair.txt (pair info), indx-k.txt (key file)
 
         void SaveIndex()

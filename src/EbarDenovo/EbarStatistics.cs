@@ -10,8 +10,6 @@ namespace GardaNix.EbarDenovo
         public int contigCount;
         public long contigBases;
         public int longestContig;
-        public long foundPairs;
-        public long conflictPairs;
         public long usageSpot;
         public long usagePair;
 
@@ -34,8 +32,6 @@ namespace GardaNix.EbarDenovo
             contigBases += length;
             if (length > longestContig)
                 longestContig = length;
-            foundPairs += foundCount;
-            conflictPairs += conflictCount;
         }
 
         public void SetSpotUsage(long usageSpot, long usagePair)
