@@ -1,10 +1,12 @@
+using GardaNix.GSLib;
+
 namespace GardaNix.EbarDenovo
 {
     public static class EbarUtility
     {
         private static bool IsNucleotide(char ch)
         {
-            return ch == 'A' || ch == 'C' || ch == 'G' || ch == 'T';
+            return IntCoding.NucleotideCode(ch) >= 0;
         }
 
         public static bool NoUnknownNucleotide(string seqStr, int start, int end)
@@ -39,19 +41,7 @@ namespace GardaNix.EbarDenovo
 
         public static string ReverseComplement(string seqStr)
         {
-            char[] data = new char[seqStr.Length];
-            for (int i = 0, j = data.Length - 1; i < seqStr.Length; i++, j--)
-            {
-                switch (seqStr[i])
-                {
-                    case 'A': data[j] = 'T'; break;
-                    case 'C': data[j] = 'G'; break;
-                    case 'G': data[j] = 'C'; break;
-                    case 'T': data[j] = 'A'; break;
-                    default: data[j] = 'N'; break;
-                }
-            }
-            return new string(data);
+            return IntCoding.ReverseComplement(seqStr);
         }
     }
 }

@@ -16,22 +16,21 @@ namespace GardaNix.GSLib
 
         public void AddRead(int indexCode, int readID)
         {
-            List<int> list;
-            if (!mapCode.TryGetValue(indexCode, out list))
-            {
-                list = new List<int>();
-                mapCode.Add(indexCode, list);
-            }
-            list.Add(readID);
+            AddRead(mapCode, indexCode, readID);
         }
 
         public void AddRead(long indexCode, int readID)
         {
+            AddRead(mapLongCode, indexCode, readID);
+        }
+
+        private static void AddRead<TKey>(Dictionary<TKey, List<int>> map, TKey indexCode, int readID)
+        {
             List<int> list;
-            if (!mapLongCode.TryGetValue(indexCode, out list))
+            if (!map.TryGetValue(indexCode, out list))
             {
                 list = new List<int>();
-                mapLongCode.Add(indexCode, list);
+                map.Add(indexCode, list);
             }
             list.Add(readID);
         }

@@ -19,6 +19,17 @@ namespace GardaNix.GSLib
             }
         }
 
+        public static string ReverseComplement(string seqStr)
+        {
+            char[] seqChar = new char[seqStr.Length];
+            for (int i = 0, j = seqStr.Length - 1; i < seqStr.Length; i++, j--)
+            {
+                int n = NucleotideCode(seqStr[i]);
+                seqChar[j] = n < 0 ? 'N' : "TGCA"[n];
+            }
+            return new string(seqChar);
+        }
+
         public static int Encode(string seqStr, int start, int len)
         {
             if (start < 0 || len < 0 || start + len > seqStr.Length)

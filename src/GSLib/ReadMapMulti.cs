@@ -21,7 +21,7 @@ namespace GardaNix.GSLib
         public int MapTo(byte[] rawRead, int cmpToRC)
         {
             string readStr = Encoding.ASCII.GetString(rawRead);
-            string storeStr = (cmpToRC < 0) ? readStr : new SeqRead(new CompactString(readStr), 1).ToString();
+            string storeStr = (cmpToRC < 0) ? readStr : IntCoding.ReverseComplement(readStr);
 
             int serialNo;
             if (!dictSerial.TryGetValue(storeStr, out serialNo))

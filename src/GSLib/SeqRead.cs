@@ -27,16 +27,7 @@ namespace GardaNix.GSLib
         public override string ToString()
         {
             string seqStr = compact.ToString();
-            if (!bReverse)
-                return seqStr;
-
-            char[] seqChar = new char[seqStr.Length];
-            for (int i = 0, j = seqStr.Length - 1; i < seqStr.Length; i++, j--)
-            {
-                int n = IntCoding.NucleotideCode(seqStr[i]);
-                seqChar[j] = n < 0 ? 'N' : "TGCA"[n];
-            }
-            return new string(seqChar);
+            return bReverse ? IntCoding.ReverseComplement(seqStr) : seqStr;
         }
     }
 }
