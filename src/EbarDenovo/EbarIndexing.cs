@@ -1037,10 +1037,10 @@ namespace GardaNix.EbarDenovo
                     }
                     else if (entry.FileName == paras.strPairFile)
                     {
-                        int ID1 = int.Parse(fields[0]), ID2 = int.Parse(fields[1]);
+                        int ID1 = int.Parse(fields[0]), ID2 = int.Parse(fields[1]), count = int.Parse(fields[2]);
                         mapPair.AddPair(ID1, ID2);
-                        mapPair.GetPairInfo(ID1, ID2).Count = int.Parse(fields[2]);
-                        dh.spotCount += int.Parse(fields[2]);
+                        mapPair.GetPairInfo(ID1, ID2).Count = count;
+                        dh.spotCount += count;
                     }
                     else if (entry.FileName == paras.strIndxFile)
                     {
