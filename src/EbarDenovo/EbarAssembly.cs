@@ -770,6 +770,10 @@ namespace GardaNix.EbarDenovo
         // ACE alignments of the contig's reads and pairs, and its per-base coverage (-A)
         private void OutputAlignment(EbarContig contig, int contigSerial, string outString)
         {
+            if (!paras.bOutputACE && !paras.bOutputCoverage)
+            {
+                return;
+            }
             List<KeyValuePair<int, int>> listRead = new List<KeyValuePair<int, int>>();
             foreach (KeyValuePair<int, int> pair in contig.readAlignedPool)
             {

@@ -1024,7 +1024,6 @@ namespace GardaNix.EbarDenovo
                 string line;
                 while ((line = sr.ReadLine()) != null)
                 {
-                    string[] fields = line.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
                     if (entry.FileName == paras.strReadFile)
                     {
                         byte[] rawRead = System.Text.Encoding.ASCII.GetBytes(line);
@@ -1034,8 +1033,10 @@ namespace GardaNix.EbarDenovo
                         {
                             dh.PutSelfRC(serialID);
                         }
+                        continue;
                     }
-                    else if (entry.FileName == paras.strPairFile)
+                    string[] fields = line.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
+                    if (entry.FileName == paras.strPairFile)
                     {
                         int ID1 = int.Parse(fields[0]), ID2 = int.Parse(fields[1]), count = int.Parse(fields[2]);
                         mapPair.AddPair(ID1, ID2);
