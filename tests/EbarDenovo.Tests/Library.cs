@@ -24,7 +24,7 @@ namespace GardaNix.EbarDenovo.Tests
         public Library(int genomeLength = 3000, int seed = 11, bool forwardOnly = false, string ext = "fq", int chromosomes = 1)
         {
             Random rnd = new Random(seed);
-            Genome = new string(Enumerable.Range(0, genomeLength).Select(i => "ACGT"[rnd.Next(4)]).ToArray());
+            Genome = RandomSequence(rnd, genomeLength);
             Dir = Path.Combine(Path.GetTempPath(), "ebar-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Dir);
             oldDir = Directory.GetCurrentDirectory();
@@ -45,6 +45,11 @@ namespace GardaNix.EbarDenovo.Tests
                 AddRecord(Reads2, ext, i, EbarUtility.ReverseComplement(frag.Substring(fragLen - readLen)));
             }
             WriteReads(ext);
+        }
+
+        public static string RandomSequence(Random rnd, int length)
+        {
+            return new string(Enumerable.Range(0, length).Select(i => "ACGT"[rnd.Next(4)]).ToArray());
         }
 
         public void WriteReads(string ext = "fq")

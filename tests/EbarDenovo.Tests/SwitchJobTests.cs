@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using Xunit;
 
 namespace GardaNix.EbarDenovo.Tests
@@ -15,8 +14,8 @@ namespace GardaNix.EbarDenovo.Tests
                 Random rnd = new Random(3);
                 for (int i = 0; i < 3; i++)
                 {
-                    Library.AddRecord(lib.Reads1, "fq", 9000 + i, new string(Enumerable.Range(0, 100).Select(j => "ACGT"[rnd.Next(4)]).ToArray()));
-                    Library.AddRecord(lib.Reads2, "fq", 9000 + i, new string(Enumerable.Range(0, 100).Select(j => "ACGT"[rnd.Next(4)]).ToArray()));
+                    Library.AddRecord(lib.Reads1, "fq", 9000 + i, Library.RandomSequence(rnd, 100));
+                    Library.AddRecord(lib.Reads2, "fq", 9000 + i, Library.RandomSequence(rnd, 100));
                 }
                 lib.WriteReads();
                 string reads = lib.Reads1.ToString() + lib.Reads2;
