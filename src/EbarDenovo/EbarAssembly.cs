@@ -1192,7 +1192,7 @@ namespace GardaNix.EbarDenovo
                     foreach (int readIDInc in readIDs)
                     {
                         string readStrInc = readCache.GetReadString(readIDInc);
-                        if (read2.Length >= subContig.Length)
+                        if (readStrInc.Length >= subContig.Length)
                         {
                             string readSubContig = readStrInc.Substring(paras.indexLen);
                             int mismatchCnt = Matching.MatchChildRight(subContigInc, readSubContig);

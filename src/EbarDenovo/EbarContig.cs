@@ -1903,7 +1903,7 @@ namespace GardaNix.EbarDenovo
 
                     int alignedPosLeft = shiftPosLeft - i - otherSide.Length;
                     if ( error == 0 || 
-                            ( !bChimeric && error <= 1 && rdCount == 1 || dictForseeRight.ContainsKey ( index ) ) )
+                            ( !bChimeric && error <= 1 && rdCount == 1 || dictForseeLeft.ContainsKey ( index ) ) )
                     {
                         if ( !readAlignedPool.ContainsKey ( index ) ) 
                         {
@@ -3157,7 +3157,7 @@ namespace GardaNix.EbarDenovo
 
                         foreach ( int index2 in subfollows2 ) {
                             string other = GetCachedReadStr ( index2 );
-                            if ( otherSide.Length < strLeft.Length )
+                            if ( other.Length < strLeft.Length )
                                 continue;
 
                             string otherLeft = other.Substring ( paras.indexLen );
@@ -4182,6 +4182,10 @@ namespace GardaNix.EbarDenovo
             clone.endPosRight = this.endPosRight;
             clone.leftmostID = this.leftmostID;
             clone.rightmostID = this.rightmostID;
+            clone.minInsertOrg = this.minInsertOrg;
+            clone.seedCount = this.seedCount;
+            clone.chimericPosLeft = this.chimericPosLeft;
+            clone.chimericPosRight = this.chimericPosRight;
 
             return clone;
         }

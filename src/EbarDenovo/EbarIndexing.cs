@@ -610,7 +610,7 @@ namespace GardaNix.EbarDenovo
                 {
                     paras.maxReadLen = readLen;
                 }
-                else if (readLen < paras.minReadLen)
+                if (readLen < paras.minReadLen)
                 {
                     paras.minReadLen = readLen;
                 }
@@ -850,7 +850,7 @@ namespace GardaNix.EbarDenovo
                             int codeExt = 0;
                             if (dh.readSet[-serialID].Length >= dh.nLookAheadLength)
                             {
-                                codeExt = dh.readSet[serialID].ToIntCodeFromTail(dh.nLookAheadPos, paras.indexLen);
+                                codeExt = dh.readSet[-serialID].ToIntCodeFromTail(dh.nLookAheadPos, paras.indexLen);
                                 if (codeExt > 0)
                                 {
                                     long combCode = ((long)codeKey << 31) + codeExt;
@@ -867,7 +867,7 @@ namespace GardaNix.EbarDenovo
                 {
                     paras.maxReadLen = readLen;
                 }
-                else if (readLen < paras.minReadLen)
+                if (readLen < paras.minReadLen)
                 {
                     paras.minReadLen = readLen;
                 }
@@ -1081,6 +1081,8 @@ namespace GardaNix.EbarDenovo
             }
             if (posMatch > 0)
             {
+                if (posMatch + paras.indexLen > cp.readLeft.Length)
+                    return result;
                 string subLeft = cp.readLeft.Substring(cp.readLeft.Length - paras.indexLen - posMatch, posMatch);
                 string subRight = cp.readRight.Substring(0, posMatch);
                 if (Matching.MatchRight(subLeft, subRight))

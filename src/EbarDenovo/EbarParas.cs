@@ -10,7 +10,7 @@ namespace GardaNix.EbarDenovo
 {
     public class InsertSizeCounter
     {
-        public long numSize = 1;
+        public long numSize = 0;
         public int maxSize;
         public int minSize = int.MaxValue;
         public long sumSize;
@@ -30,6 +30,8 @@ namespace GardaNix.EbarDenovo
             this.numSize = count;
             this.sumSize = (long)size * (long)count;
             this.sumSS = (long)size * (long)size * count;
+            this.minSize = size;
+            this.maxSize = size;
         }
 
         public void Add(int size, int count)
@@ -64,8 +66,8 @@ namespace GardaNix.EbarDenovo
                 return 30;
             }
 
-            double avg = sumSize / numSize;
-            return ( Math.Sqrt( sumSS / numSize - avg * avg ) );
+            double avg = (double)sumSize / numSize;
+            return ( Math.Sqrt( (double)sumSS / numSize - avg * avg ) );
         }
 
         public InsertSizeCounter Clone()
@@ -212,7 +214,7 @@ namespace GardaNix.EbarDenovo
             string curdir = System.IO.Directory.GetCurrentDirectory();
             for (; nCount < args.Length; nCount ++)
             {
-                if (args[nCount][0] == '-') //Is letter command ? 
+                if (args[nCount].Length > 1 && args[nCount][0] == '-') //Is letter command ? 
                 {
                     switch (args[nCount][1])
                     {
@@ -229,14 +231,14 @@ namespace GardaNix.EbarDenovo
                             break;
                         case 'C':
                             // Set reads to be chimerial
-                            if(char.IsDigit(args[nCount + 1][0]))
+                            if(IsNumberNext(args, nCount))
                             {
                                 this.nChimericSegLen = int.Parse(args[nCount + 1]);
                                 nCount ++;
                             }
                             break;
                         case 'a':
-                            if (char.IsDigit(args[nCount + 1][0]))
+                            if (IsNumberNext(args, nCount))
                             {
                                 action = int.Parse(args[nCount + 1]);
                                 nCount ++;
@@ -247,13 +249,15 @@ namespace GardaNix.EbarDenovo
                             bOutputCoverage = true;
                             break;
                         case 'c':
-                            if (char.IsDigit(args[nCount + 1][0]))
+                            if (IsNumberNext(args, nCount))
                             {
                                 contigSize = int.Parse(args[nCount + 1]);
                                 nCount ++;
                             }
                             break;
                         case 'd':
+                            if (nCount + 1 >= args.Length)
+                                goto default;
                             bSave = true;
                             strDataFile = args[++nCount]  + ".zip";
                             if (curdir.IndexOf('/') >= 0)
@@ -274,7 +278,7 @@ namespace GardaNix.EbarDenovo
                             bDebug = true;
                             break;
                         case 'e':
-                            if (char.IsDigit(args[nCount + 1][0]))
+                            if (IsNumberNext(args, nCount))
                             {
                                 errorTol = int.Parse(args[nCount + 1]);
                                 nCount ++;
@@ -284,7 +288,7 @@ namespace GardaNix.EbarDenovo
                             bOutputGroupContig = !bOutputGroupContig;
                             break;
                         case 'i':
-                            if (char.IsDigit(args[nCount + 1][0]))
+                            if (IsNumberNext(args, nCount))
                             {
                                 bAutoEstimate = false;
                                 this.insertLength = int.Parse(args[nCount + 1]);
@@ -301,7 +305,7 @@ namespace GardaNix.EbarDenovo
                             break;
                         case 'O':
                             this.bOverlap = true;
-                            if (char.IsDigit(args[nCount + 1][0]))
+                            if (IsNumberNext(args, nCount))
                             {
                                 maxOverlap = int.Parse(args[nCount + 1]);
                                 nCount++;
@@ -311,7 +315,7 @@ namespace GardaNix.EbarDenovo
                             bDelution = true;
                             break;
                         case 'p':
-                            if (char.IsDigit(args[nCount + 1][0]))
+                            if (IsNumberNext(args, nCount))
                             {
                                 bAutoEstimate = false;
                                 this.minInsertLen = int.Parse(args[nCount + 1]);
@@ -322,7 +326,7 @@ namespace GardaNix.EbarDenovo
                             bOutputSNP = !bOutputSNP;
                             break;
                         case 'q':
-                            if (char.IsDigit(args[nCount + 1][0]))
+                            if (IsNumberNext(args, nCount))
                             {
                                 bAutoEstimate = false;
                                 this.maxInsertLen = int.Parse(args[nCount + 1]);
@@ -330,7 +334,7 @@ namespace GardaNix.EbarDenovo
                             }
                             break;
                         case 'k':
-                            if (char.IsDigit(args[nCount + 1][0]))
+                            if (IsNumberNext(args, nCount))
                             {
                                 indexLen = int.Parse(args[nCount + 1]);
                                 strIndxFile = string.Format("indx-{0}.txt", indexLen);
@@ -338,14 +342,14 @@ namespace GardaNix.EbarDenovo
                             }
                             break;
                         case 'n':
-                            if (char.IsDigit(args[nCount + 1][0]))
+                            if (IsNumberNext(args, nCount))
                             {
                                 nailLen = int.Parse(args[nCount + 1]);
                                 nCount ++;
                             }
                             break;
                         case 'T':
-                            if (char.IsDigit(args[nCount + 1][0]))
+                            if (IsNumberNext(args, nCount))
                             {
                                 nThreads = int.Parse(args[nCount + 1]);
                                 nCount ++;
@@ -362,6 +366,8 @@ namespace GardaNix.EbarDenovo
                             bLog = false;
                             break;
                         case 'F':
+                            if (nCount + 1 >= args.Length)
+                                goto default;
                             bCheckFilenameExt = false;
                             this.strDataFormat = args[nCount + 1];
                             nCount ++;
@@ -370,20 +376,22 @@ namespace GardaNix.EbarDenovo
                             bVerbose = false;
                             break;
                         case 'z':
-                            if (char.IsDigit(args[nCount + 1][0]))
+                            if (IsNumberNext(args, nCount))
                             {
                                 zeroThreshold = int.Parse(args[nCount + 1]);
                                 nCount ++;
                             }
                             break;
                         case 't':
-                            if (char.IsDigit(args[nCount + 1][0]))
+                            if (IsNumberNext(args, nCount))
                             {
                                 testThreshold = int.Parse(args[nCount + 1]);
                                 nCount++;
                             }
                             break;
                         case 'o':
+                            if (nCount + 1 >= args.Length)
+                                goto default;
                             this.strOutFile = args[++ nCount];
                             break;
                         case 'h':
@@ -624,27 +632,36 @@ namespace GardaNix.EbarDenovo
             return true;
         }
 
+        private static bool IsNumberNext(string[] args, int nCount)
+        {
+            return nCount + 1 < args.Length && args[nCount + 1].Length > 0 && char.IsDigit(args[nCount + 1][0]);
+        }
+
         private bool ValidateZipFile()
         {
             bool result = false;
         
             System.IO.FileStream fileStreamIn = new System.IO.FileStream(this.strDataFile, FileMode.Open);
             ZipInputStream zipInStream = new ZipInputStream(fileStreamIn, true);
-
-            int numberOfFiles = 0;
-            ZipEntry entry = zipInStream.GetNextEntry();
-            while ( entry != null )
+            try
             {
-                numberOfFiles ++;
-                entry = zipInStream.GetNextEntry();
+                int numberOfFiles = 0;
+                ZipEntry entry = zipInStream.GetNextEntry();
+                while ( entry != null )
+                {
+                    numberOfFiles ++;
+                    entry = zipInStream.GetNextEntry();
+                }
+                if (numberOfFiles == 3)
+                {
+                    result = true;
+                }
             }
-            if (numberOfFiles == 3)
+            finally
             {
-                result = true;
+                zipInStream.Close();
+                fileStreamIn.Close();
             }
-
-            zipInStream.Close();
-            fileStreamIn.Close();
 
             return result;
         }

@@ -264,6 +264,7 @@ namespace GardaNix.GSLib
 
         public void NewMaxIndex()
         {
+            int previous = MaxIndex();
             select = 0;
             int maxValue = stat[0];
             int nTies = 1;
@@ -276,7 +277,7 @@ namespace GardaNix.GSLib
             }
             else if (stat[1] == maxValue)
             {
-                int maxIndex_1 = MaxIndex();
+                int maxIndex_1 = previous;
 
                 if (maxIndex_1 == 1)
                 {
@@ -293,12 +294,14 @@ namespace GardaNix.GSLib
             }
             else if (stat[2] == maxValue)
             {
-                int maxIndex_1 = MaxIndex();
+                int maxIndex_1 = previous;
 
                 if (maxIndex_1 == 2)
                 {
                     select = 2;
                 }
+
+                nTies++;
             }
 
             if (stat[3] > maxValue)
@@ -309,13 +312,14 @@ namespace GardaNix.GSLib
             }
             else if (stat[3] == maxValue)
             {
-                int maxIndex_1 = MaxIndex();
+                int maxIndex_1 = previous;
 
                 if (maxIndex_1 == 3)
                 {
                     select = 3;
                 }
 
+                nTies++;
             }
 
             if (nTies > 1)

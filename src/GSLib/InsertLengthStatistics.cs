@@ -6,7 +6,7 @@ namespace GardaNix.GSLib
     {
         public int numDi = 0;
         public int minDi = Int32.MaxValue;   //the size can be negative
-        public int maxDi = 0;
+        public int maxDi = Int32.MinValue;
         public double sumDi = 0.0;
 
         public InsertLengthStatistics()

@@ -21,7 +21,7 @@ namespace GardaNix.GSLib
 
         public int ToIntCodeFromTail(int pos, int len)
         {
-            return compact.ToIntCodeFromTail(pos, len);
+            return bReverse ? compact.ToIntCodeFromHead(pos, len) : compact.ToIntCodeFromTail(pos, len);
         }
 
         public override string ToString()

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -16,6 +17,35 @@ namespace GardaNix.EbarDenovo.Tests
                 Assert.Equal(contigs.Count + 1, File.ReadAllLines("out.csv").Length);
                 Assert.Single(Directory.GetFiles(".", "run-*.log"));
             }
+        }
+
+        [Fact]
+        public void ReadsWithErrorsGiveContigsWithAtMostOneErrorIn300Bases()
+        {
+            using (var lib = new Library(seed: 13, errorRate: 0.01))
+            {
+                Program.Main(new[] { "r_1.fq", "r_2.fq", "-o", "out.fa" });
+                var contigs = Library.Contigs("out.fa");
+                Assert.NotEmpty(contigs);
+                Assert.All(contigs, c => Assert.True(Mismatches(lib.Genome, c) * 300 <= c.Length));
+            }
+        }
+
+        private static int Mismatches(string genome, string contig)
+        {
+            int best = int.MaxValue, mid = contig.Length / 2;
+            foreach (string g in new[] { genome, EbarUtility.ReverseComplement(genome) })
+            {
+                int start = g.IndexOf(contig.Substring(mid, 30)) - mid;
+                if (start + mid < 0)
+                    continue;
+                int mismatches = 0;
+                for (int i = 0; i < contig.Length; i++)
+                    if (start + i < 0 || start + i >= g.Length || g[start + i] != contig[i])
+                        mismatches++;
+                best = Math.Min(best, mismatches);
+            }
+            return best;
         }
     }
 }

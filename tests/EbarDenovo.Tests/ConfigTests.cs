@@ -40,5 +40,14 @@ namespace GardaNix.EbarDenovo.Tests
                 Assert.True(paras.bSave);
             }
         }
+
+        [Fact]
+        public void InsertSizeSpreadIsTheStandardDeviationOfTheSizes()
+        {
+            var counter = new InsertSizeCounter(100, 6);
+            counter.Add(103, 6);
+            Assert.Equal(101.5, counter.AvgSize());
+            Assert.Equal(1.5, counter.StdDev(), 6);
+        }
     }
 }

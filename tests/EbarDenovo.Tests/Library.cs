@@ -21,7 +21,7 @@ namespace GardaNix.EbarDenovo.Tests
         public readonly StringBuilder Reads1, Reads2;
         private readonly string oldDir;
 
-        public Library(int genomeLength = 3000, int seed = 11, bool forwardOnly = false, string ext = "fq", int chromosomes = 1)
+        public Library(int genomeLength = 3000, int seed = 11, bool forwardOnly = false, string ext = "fq", int chromosomes = 1, double errorRate = 0)
         {
             Random rnd = new Random(seed);
             Genome = RandomSequence(rnd, genomeLength);
@@ -41,8 +41,8 @@ namespace GardaNix.EbarDenovo.Tests
                 string frag = Genome.Substring(pos, fragLen);
                 if (!forwardOnly && rnd.Next(2) == 0)
                     frag = EbarUtility.ReverseComplement(frag);
-                AddRecord(Reads1, ext, i, frag.Substring(0, readLen));
-                AddRecord(Reads2, ext, i, EbarUtility.ReverseComplement(frag.Substring(fragLen - readLen)));
+                AddRecord(Reads1, ext, i, WithErrors(rnd, frag.Substring(0, readLen), errorRate));
+                AddRecord(Reads2, ext, i, WithErrors(rnd, EbarUtility.ReverseComplement(frag.Substring(fragLen - readLen)), errorRate));
             }
             WriteReads(ext);
         }
@@ -50,6 +50,17 @@ namespace GardaNix.EbarDenovo.Tests
         public static string RandomSequence(Random rnd, int length)
         {
             return new string(Enumerable.Range(0, length).Select(i => "ACGT"[rnd.Next(4)]).ToArray());
+        }
+
+        private static string WithErrors(Random rnd, string read, double errorRate)
+        {
+            if (errorRate == 0)
+                return read;
+            char[] bases = read.ToCharArray();
+            for (int i = 0; i < bases.Length; i++)
+                if (rnd.NextDouble() < errorRate)
+                    bases[i] = "ACGT".Replace(bases[i].ToString(), "")[rnd.Next(3)];
+            return new string(bases);
         }
 
         public void WriteReads(string ext = "fq")

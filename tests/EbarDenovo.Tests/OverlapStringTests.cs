@@ -50,6 +50,14 @@ namespace GardaNix.EbarDenovo.Tests
         }
 
         [Fact]
+        public void JoinedCountsThatTieHaveNoClearWinner()
+        {
+            var tie = new Base('G', 3);
+            tie.Join(new Base('T', 3));
+            Assert.False(tie.Monochroic());
+        }
+
+        [Fact]
         public void DiscriminantEndsSplitAtTheFirstBranchingPosition()
         {
             Assert.Empty(new OverlapString().DiscriminantEndsRight());

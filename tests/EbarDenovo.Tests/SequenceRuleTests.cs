@@ -26,6 +26,11 @@ namespace GardaNix.EbarDenovo.Tests
             Assert.Equal(IntCoding.IndexStringToCode(true, "GTTG"), cs.ToIntCodeFromHead(2, 4));
             Assert.Equal(IntCoding.IndexStringToCode(true, "CTTG"), cs.TailCode(4));
             Assert.Equal(IntCoding.IndexStringToCode(true, "TGCA"), cs.ToIntCodeFromTail(2, 4));
+
+            var set = new ReadSet();
+            set.PutRead(1, cs);
+            foreach (int id in new[] { 1, -1 })
+                Assert.Equal(new CompactString(set[id].ToString()).ToIntCodeFromTail(2, 4), set[id].ToIntCodeFromTail(2, 4));
         }
 
         [Fact]
