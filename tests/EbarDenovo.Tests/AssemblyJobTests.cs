@@ -36,9 +36,10 @@ namespace GardaNix.EbarDenovo.Tests
             int best = int.MaxValue, mid = contig.Length / 2;
             foreach (string g in new[] { genome, EbarUtility.ReverseComplement(genome) })
             {
-                int start = g.IndexOf(contig.Substring(mid, 30)) - mid;
-                if (start + mid < 0)
+                int found = g.IndexOf(contig.Substring(mid, 30));
+                if (found < 0)
                     continue;
+                int start = found - mid;
                 int mismatches = 0;
                 for (int i = 0; i < contig.Length; i++)
                     if (start + i < 0 || start + i >= g.Length || g[start + i] != contig[i])
