@@ -1355,7 +1355,7 @@ namespace GardaNix.EbarDenovo
             int escapeLen = strAlignRet.Length - firstMismatch;
             int postLen = firstMismatch;
             string htrim = "";
-            OverlapString overlapHail = new OverlapString();
+            OverlapString overlapExt = new OverlapString();
 
             // Enlongation far end of chimera
             int shift;
@@ -1391,7 +1391,7 @@ namespace GardaNix.EbarDenovo
                                     if (strAdd.Length > 0)
                                     {
                                         int copies = dh.GetReadCount(readIDInc);
-                                        overlapHail.AddExtensionSequenceRight(strAdd,copies);
+                                        overlapExt.AddExtensionSequenceRight(strAdd,copies);
                                     }
                                 }
                             }
@@ -1402,14 +1402,14 @@ namespace GardaNix.EbarDenovo
                 }
             }
 
-            if (overlapHail.Length > 0)
+            if (overlapExt.Length > 0)
             {
-                htrim = overlapHail.ToString();
+                htrim = overlapExt.ToString();
             }
 
             // Enlongation near end of chimera
             string strChiRet = "";
-            overlapHail = new OverlapString();
+            overlapExt = new OverlapString();
             for (shift = 0; shift < postLen; shift++)
             {
                 string subContig = strAlignRet.Substring(0, strAlignRet.Length - shift);
@@ -1444,7 +1444,7 @@ namespace GardaNix.EbarDenovo
                                         if (strAdd.Length > 0)
                                         {
                                             int copies = dh.GetReadCount(readIDInc);
-                                            overlapHail.AddExtensionSequenceLeft(strAdd, copies);
+                                            overlapExt.AddExtensionSequenceLeft(strAdd, copies);
                                         }
                                     }
                                 }
@@ -1456,9 +1456,9 @@ namespace GardaNix.EbarDenovo
                 }
             }
 
-            if (overlapHail.Length > 0)
+            if (overlapExt.Length > 0)
             {
-                strChiRet = overlapHail.ToString();
+                strChiRet = overlapExt.ToString();
             }
 
             foreach (int readIDInc in hashIncluderead)
@@ -1504,7 +1504,7 @@ namespace GardaNix.EbarDenovo
             int escapeLen = firstMismatch;
             int tailLen = strAlignRet.Length - firstMismatch;
             string htrim = "";
-            OverlapString overlapHail = new OverlapString();
+            OverlapString overlapExt = new OverlapString();
 
             // Enlongation far end of chimera
             int shift;
@@ -1540,7 +1540,7 @@ namespace GardaNix.EbarDenovo
                                     if (strAdd.Length > 0)
                                     {
                                         int copies = dh.GetReadCount(readIDInc);
-                                        overlapHail.AddExtensionSequenceRight(strAdd, copies);
+                                        overlapExt.AddExtensionSequenceRight(strAdd, copies);
                                     }
                                 }
                             }
@@ -1551,14 +1551,14 @@ namespace GardaNix.EbarDenovo
                 }
             }
 
-            if (overlapHail.Length > 0)
+            if (overlapExt.Length > 0)
             {
-                htrim = overlapHail.ToString();
+                htrim = overlapExt.ToString();
             }
 
             // Enlongation near end of chimera
             string strChiRet = "";
-            overlapHail = new OverlapString();
+            overlapExt = new OverlapString();
             for (shift = 0; shift < tailLen; shift++)
             {
                 string subContig = strAlignRet.Substring(0, strAlignRet.Length - shift);
@@ -1593,7 +1593,7 @@ namespace GardaNix.EbarDenovo
                                         if (strAdd.Length > 0)
                                         {
                                             int copies = dh.GetReadCount(readIDInc);
-                                            overlapHail.AddExtensionSequenceLeft(strAdd, copies);
+                                            overlapExt.AddExtensionSequenceLeft(strAdd, copies);
                                         }
                                     }
                                 }
@@ -1605,9 +1605,9 @@ namespace GardaNix.EbarDenovo
                 }
             }
 
-            if (overlapHail.Length > 0)
+            if (overlapExt.Length > 0)
             {
-                strChiRet = overlapHail.ToString();
+                strChiRet = overlapExt.ToString();
             }
 
             foreach (int readIDInc in hashIncluderead)

@@ -866,20 +866,20 @@ namespace GardaNix.EbarDenovo
                     if ( crListCandidate.Count > 0 )
                     {
                         int candidateCounter = 0;
-                        foreach ( CachedRead b_cr in crListCandidate )		// push onto the stack
+                        foreach ( CachedRead cr in crListCandidate )		// push onto the stack
                         {
                             candidateCounter++;
                             if ( candidateCounter > 5 )
                                 break;
-                            int eps = b_cr.readStr.Length - posStr.Length;
-                            if ( eps >= paras.indexLen && MateSaveRight ( eps, b_cr.readStr ) )
+                            int eps = cr.readStr.Length - posStr.Length;
+                            if ( eps >= paras.indexLen && MateSaveRight ( eps, cr.readStr ) )
                             {
-                                List<Mates> lstM = dh.GetMatesRight ( b_cr.readID );
+                                List<Mates> lstM = dh.GetMatesRight ( cr.readID );
                                 foreach ( Mates m in lstM )
                                 {
                                     if ( readAlignedPool.ContainsKey ( m.pairID ) || inMate.Contains ( m.pairID ) )
                                         continue;
-                                    if ( dh.IsPairUsed ( b_cr.readID, m.pairID ) )
+                                    if ( dh.IsPairUsed ( cr.readID, m.pairID ) )
                                         break;
                                     inMate.Add ( m.pairID );
                                     int rcID = dh.ReverseComplement ( m.pairID );
@@ -889,7 +889,7 @@ namespace GardaNix.EbarDenovo
                                     if ( ChimeraCheckTraceBackRight(m.pairID, strOtherSideReal) != ChimericTraceResult.Not )
                                         continue;
 
-                                    testStrE = MateExtensionRight ( b_cr.readID, rdpos, m.pairID, b_cr.readStr, otherSideCRList.Count  );
+                                    testStrE = MateExtensionRight ( cr.readID, rdpos, m.pairID, cr.readStr, otherSideCRList.Count  );
                                     if ( testStrE != null && testStrE.Length < posStr.Length )
                                         testStrE = null;
                                     else if ( testStrE != null )
@@ -901,8 +901,8 @@ namespace GardaNix.EbarDenovo
                                         else
                                             testStrE = testStrE.Substring ( posStr.Length );
 
-                                        if ( testStrE.Length >= b_cr.readStr.Length )
-                                            testStrE = testStrE.Substring ( 0, b_cr.readStr.Length - 1 );
+                                        if ( testStrE.Length >= cr.readStr.Length )
+                                            testStrE = testStrE.Substring ( 0, cr.readStr.Length - 1 );
 
                                         testCount = 5;			// found
                                         break;
@@ -1089,20 +1089,20 @@ namespace GardaNix.EbarDenovo
                     if ( crListCandidate.Count > 0 )
                     {
                         int candidateCounter = 0;
-                        foreach ( CachedRead b_cr in crListCandidate )		// push onto the stack
+                        foreach ( CachedRead cr in crListCandidate )		// push onto the stack
                         {
                             candidateCounter++;
                             if ( candidateCounter > 5 )
                                 break;
-                            int eps = b_cr.readStr.Length - posStr.Length;
-                            if ( eps >= paras.indexLen && MateSaveLeft ( eps, b_cr.readStr ) )
+                            int eps = cr.readStr.Length - posStr.Length;
+                            if ( eps >= paras.indexLen && MateSaveLeft ( eps, cr.readStr ) )
                             {
-                                List<Mates> lstM = dh.GetMatesLeft ( b_cr.readID );
+                                List<Mates> lstM = dh.GetMatesLeft ( cr.readID );
                                 foreach ( Mates m in lstM )		
                                 {
                                     if ( readAlignedPool.ContainsKey ( m.pairID ) || inMate.Contains ( m.pairID ) )
                                         continue;
-                                    if ( dh.IsPairUsed ( m.pairID, b_cr.readID ) )
+                                    if ( dh.IsPairUsed ( m.pairID, cr.readID ) )
                                         break;
                                     inMate.Add ( m.pairID );				
                                     int rcID = dh.ReverseComplement ( m.pairID );
@@ -1112,7 +1112,7 @@ namespace GardaNix.EbarDenovo
                                     if ( ChimeraCheckTraceBackLeft(m.pairID, strOtherSideReal) != ChimericTraceResult.Not )
                                         continue;
 
-                                    testStrS = MateExtensionLeft ( b_cr.readID, b_cr.position, m.pairID, b_cr.readStr, otherSideCRList.Count );
+                                    testStrS = MateExtensionLeft ( cr.readID, cr.position, m.pairID, cr.readStr, otherSideCRList.Count );
                                     if ( testStrS != null && testStrS.Length < posStr.Length )
                                         testStrS = null;
                                     else if ( testStrS != null )
@@ -1123,8 +1123,8 @@ namespace GardaNix.EbarDenovo
                                             testStrS = testStrS.Substring ( testStrS.Length - posStr.Length - paras.indexLen - 1, paras.indexLen + 1);
                                         else
                                             testStrS = testStrS.Substring ( 0, testStrS.Length - posStr.Length );
-                                        if ( testStrS.Length >= b_cr.readStr.Length )
-                                            testStrS = testStrS.Substring ( testStrS.Length - b_cr.readStr.Length + 1 );
+                                        if ( testStrS.Length >= cr.readStr.Length )
+                                            testStrS = testStrS.Substring ( testStrS.Length - cr.readStr.Length + 1 );
 
                                         testCount = 5;			// found
                                         break;
@@ -1206,11 +1206,11 @@ namespace GardaNix.EbarDenovo
                         continue;
 
                     string head = strLocalSeq.Substring ( posMatch + paras.nailLen +1, strLocalSeq.Length - posMatch-paras.nailLen-1 );
-                    string tailth = readStr.Substring ( paras.nailLen );
-                    if ( tailth.Length <= head.Length  )
+                    string readAfterNail = readStr.Substring ( paras.nailLen );
+                    if ( readAfterNail.Length <= head.Length  )
                         continue;
-                    error = Matching.MatchChildRight ( head, tailth );
-                    int maxError = Matching.ToleranceErrors ( head.Length, tailth.Length, paras.errorTol );
+                    error = Matching.MatchChildRight ( head, readAfterNail );
+                    int maxError = Matching.ToleranceErrors ( head.Length, readAfterNail.Length, paras.errorTol );
                     if ( error > maxError )
                         continue;
                     if ( ChimeraCheckTraceBackRight ( readID, readStr ) != ChimericTraceResult.Not )
@@ -1220,7 +1220,7 @@ namespace GardaNix.EbarDenovo
                     }
                     rdCount = dh.GetReadCount ( readID );
 
-                    string otherSideTail = tailth.Substring ( head.Length );
+                    string otherSideTail = readAfterNail.Substring ( head.Length );
                     otherSideString = EbarUtility.TrimEmptyRight ( otherSideTail );
 
                     if ( otherSideString.Length <= paras.indexLen )
@@ -1313,11 +1313,11 @@ namespace GardaNix.EbarDenovo
                         continue;
 
                     string tail = strLocalSeq.Substring ( 0, posMatch );
-                    string linebuddy = readStr.Substring (0,readStr.Length - paras.nailLen);
-                    if ( linebuddy.Length <= tail.Length  )
+                    string readBeforeNail = readStr.Substring (0,readStr.Length - paras.nailLen);
+                    if ( readBeforeNail.Length <= tail.Length  )
                         continue;
-                    error = Matching.MatchChildLeft ( tail, linebuddy );
-                    int maxError = Matching.ToleranceErrors ( tail.Length, linebuddy.Length, paras.errorTol );
+                    error = Matching.MatchChildLeft ( tail, readBeforeNail );
+                    int maxError = Matching.ToleranceErrors ( tail.Length, readBeforeNail.Length, paras.errorTol );
                     if ( error > maxError )
                         continue;
                     if ( ChimeraCheckTraceBackLeft ( readID, readStr ) != ChimericTraceResult.Not )
@@ -1327,7 +1327,7 @@ namespace GardaNix.EbarDenovo
                     }
                     rdCount = dh.GetReadCount ( readID );
 
-                    string otherSideTail = linebuddy.Substring ( 0,  linebuddy.Length - tail.Length );
+                    string otherSideTail = readBeforeNail.Substring ( 0,  readBeforeNail.Length - tail.Length );
                     otherSideString = EbarUtility.TrimEmptyLeft( otherSideTail );
 
                     if ( otherSideString.Length <= paras.indexLen )
@@ -3220,10 +3220,10 @@ namespace GardaNix.EbarDenovo
             }
 
             string look = dh.GetLookAheadStringRight ( postfix );
-            int look12 = 0;
+            int lookCode = 0;
             if ( look != null )
-                look12 = IntCoding.IndexStringToCode ( true, look );
-            List<int> follows = dh.GetRightFollowers ( indexCode, look12 );
+                lookCode = IntCoding.IndexStringToCode ( true, look );
+            List<int> follows = dh.GetRightFollowers ( indexCode, lookCode );
             dictFollowListRight.Add ( pos, follows );
 
             return follows;
@@ -3247,10 +3247,10 @@ namespace GardaNix.EbarDenovo
             }
 
             string look = dh.GetLookAheadStringLeft ( prefix );
-            int look12 = 0;
+            int lookCode = 0;
             if ( look != null )
-                look12 = IntCoding.IndexStringToCode ( false, look );
-            List<int> follows = dh.GetLeftFollowers ( indexCode, look12 );
+                lookCode = IntCoding.IndexStringToCode ( false, look );
+            List<int> follows = dh.GetLeftFollowers ( indexCode, lookCode );
             dictFollowListLeft.Add ( pos, follows );
 
             return follows;
@@ -3259,10 +3259,10 @@ namespace GardaNix.EbarDenovo
         private List<int> GetFollowersRight( int indexCode, string postfix )
         {
             string look = dh.GetLookAheadStringRight ( postfix );
-            int look12 = 0;
+            int lookCode = 0;
             if ( look != null )
-                look12 = IntCoding.IndexStringToCode ( true, look );
-            List<int> follows = dh.GetRightFollowers ( indexCode, look12 );
+                lookCode = IntCoding.IndexStringToCode ( true, look );
+            List<int> follows = dh.GetRightFollowers ( indexCode, lookCode );
 
             return follows;
         }
@@ -3270,10 +3270,10 @@ namespace GardaNix.EbarDenovo
         private List<int> GetFollowersLeft( int indexCode, string prefix )
         {
             string look = dh.GetLookAheadStringLeft ( prefix );
-            int look12 = 0;
+            int lookCode = 0;
             if ( look != null )
-                look12 = IntCoding.IndexStringToCode ( false, look );
-            List<int> follows = dh.GetLeftFollowers ( indexCode, look12 );
+                lookCode = IntCoding.IndexStringToCode ( false, look );
+            List<int> follows = dh.GetLeftFollowers ( indexCode, lookCode );
 
             return follows;
         }
@@ -3283,8 +3283,8 @@ namespace GardaNix.EbarDenovo
             OpResultSet opSet = new OpResultSet();
             string strLocalSeq = sequence.Substring ( shiftPosRight - endPosLeft );
 
-            int pivotTmp1 = readAlignedPool[rightmostID] + dh.readSet[rightmostID].Length;
-            int shiftCap2 = endPosRight - pivotTmp1;
+            int rightmostEnd = readAlignedPool[rightmostID] + dh.readSet[rightmostID].Length;
+            int shiftCap2 = endPosRight - rightmostEnd;
             if ( shiftCap2 >= strLocalSeq.Length*2 )
             {
                 opSet.wayExpand = Ways.Stopped;
@@ -3443,8 +3443,8 @@ namespace GardaNix.EbarDenovo
             OpResultSet opSet = new OpResultSet();
             string strLocalSeq = sequence.Substring ( 0, shiftPosLeft - endPosLeft );
 
-            int pivotTmp1 = readAlignedPool[leftmostID];
-            int shiftCap2 = pivotTmp1 - endPosLeft;
+            int leftmostPos = readAlignedPool[leftmostID];
+            int shiftCap2 = leftmostPos - endPosLeft;
 
             if ( shiftCap2 >= strLocalSeq.Length*2 )
             {
@@ -3499,9 +3499,9 @@ namespace GardaNix.EbarDenovo
                         continue;
                     int rdCount = dh.GetReadCount ( index );
                     string otherSide = readCache.GetReadString ( index );
-                    int posStugaki = shiftPosLeft - i - otherSide.Length;
+                    int otherPos = shiftPosLeft - i - otherSide.Length;
 
-                    if (!ReasonablePairingLeft ( index, posStugaki )){
+                    if (!ReasonablePairingLeft ( index, otherPos )){
                         if (!setRidLeft.Contains(index))
                             setRidLeft.Add(index);
                         continue;
@@ -3666,23 +3666,23 @@ namespace GardaNix.EbarDenovo
             OverlapString ossOther = new OverlapString ( otherReal, count );
 
             // frequent progress is better than a single longtime collapse
-            int paso = 0;
+            int lastLength = 0;
             string otherSide;
             string childOnly = childStr.Substring ( 0, childStr.Length - 10 );
-            while ( ossOther.Length > paso && ossOther.Length < paras.maxInsertLen )
+            while ( ossOther.Length > lastLength && ossOther.Length < paras.maxInsertLen )
             {
-                paso = ossOther.Length;
+                lastLength = ossOther.Length;
                 otherSide = ossOther.HeadString ( slen );
 
                 if ( ossOther.Length > childStr.Length )
                 {
-                    int mseIdx = otherSide.IndexOf ( childOnly );
-                    if ( mseIdx >= 0 )
+                    int match = otherSide.IndexOf ( childOnly );
+                    if ( match >= 0 )
                     {
-                        if ( ossOther.Length - mseIdx < childStr.Length )
+                        if ( ossOther.Length - match < childStr.Length )
                             return null;
 
-                        ossOther.RemoveHead ( mseIdx );
+                        ossOther.RemoveHead ( match );
                         return ossOther.ToString ();
                     }
                 }
@@ -3742,7 +3742,7 @@ namespace GardaNix.EbarDenovo
                                 }
                             }
                         }
-                        if ( ossOther.Length > paso )
+                        if ( ossOther.Length > lastLength )
                             break;
                     }
                 }
@@ -3758,13 +3758,13 @@ namespace GardaNix.EbarDenovo
             int count = dh.GetReadCount ( mateID );
             int slen = otherReal.Length;
             OverlapString ossOther = new OverlapString ( otherReal, count );          
-            int paso = 0;
+            int lastLength = 0;
 
             string otherSide;
             string childOnly = childStr.Substring ( 10 );
-            while ( ossOther.Length > paso && ossOther.Length < paras.maxInsertLen )
+            while ( ossOther.Length > lastLength && ossOther.Length < paras.maxInsertLen )
             {
-                paso = ossOther.Length;
+                lastLength = ossOther.Length;
                 otherSide = ossOther.TailString ( slen );
 
                 if ( ossOther.Length > childStr.Length )
@@ -3829,7 +3829,7 @@ namespace GardaNix.EbarDenovo
                                     continue;
 
                                 ossOther.InsertReadToSequenceRight ( cr.readStr, cr.position, cr.copies );
-                                if ( !bAnySucceess && ossOther.Length > paso )
+                                if ( !bAnySucceess && ossOther.Length > lastLength )
                                     bAnySucceess = true;
                                 if ( cr.readID == extID )
                                 {

@@ -561,9 +561,9 @@ namespace GardaNix.EbarDenovo
                     else
                     {
                         string[] files = System.IO.Directory.GetFiles(strAcePairPath);
-                        foreach (string siFle in files)
+                        foreach (string file in files)
                         {
-                            System.IO.File.Delete(siFle);
+                            System.IO.File.Delete(file);
                         }
                     }
                 }
@@ -590,9 +590,9 @@ namespace GardaNix.EbarDenovo
                     else
                     {
                         string[] files = System.IO.Directory.GetFiles(strAceReadPath);
-                        foreach (string siFle in files)
+                        foreach (string file in files)
                         {
-                            System.IO.File.Delete(siFle);
+                            System.IO.File.Delete(file);
                         }
                     
                     }
@@ -619,9 +619,9 @@ namespace GardaNix.EbarDenovo
                     else
                     {
                         string[] files = System.IO.Directory.GetFiles(strCoveragePath);
-                        foreach (string siFle in files)
+                        foreach (string file in files)
                         {
-                            System.IO.File.Delete(siFle);
+                            System.IO.File.Delete(file);
                         }
 
                     }
