@@ -970,7 +970,7 @@ namespace GardaNix.EbarDenovo
             }
 
             
-            int k = strLocalSeq.Length - idxLastBst - (int)(paras.indexLen/2);
+            int k = strLocalSeq.Length - idxLastBst - paras.indexLen/2;
             if ( k < 1 )				// not able to search, 1st base was conspicuous, at least
             {
                 opSet.wayExpand = Ways.Stopped;

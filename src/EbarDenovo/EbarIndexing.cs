@@ -501,8 +501,8 @@ namespace GardaNix.EbarDenovo
 
             string stringHighRepeat = RepeatSeqeunceAA(paras.indexLen);
             string stringMultipleRepeat = RepeatSeqeunceAT(paras.indexLen);
-            int highRepeatKey = (int)IntCoding.IndexStringToCode(true, stringHighRepeat);
-            int multipleRepeatKey = (int)IntCoding.IndexStringToCode(true, stringMultipleRepeat);
+            int highRepeatKey = IntCoding.IndexStringToCode(true, stringHighRepeat);
+            int multipleRepeatKey = IntCoding.IndexStringToCode(true, stringMultipleRepeat);
 
             int keyThreshold = 0;
             if (mdictKeyCounterLeft.ContainsKey(highRepeatKey))
@@ -673,8 +673,8 @@ namespace GardaNix.EbarDenovo
 
             string stringHighRepeat = RepeatSeqeunceAA(paras.indexLen);
             string stringMultipleRepeat = RepeatSeqeunceAT(paras.indexLen);
-            int highRepeatKey      = (int)IntCoding.IndexStringToCode(true, stringHighRepeat);
-            int multipleRepeatKey  = (int)IntCoding.IndexStringToCode(true, stringMultipleRepeat);
+            int highRepeatKey      = IntCoding.IndexStringToCode(true, stringHighRepeat);
+            int multipleRepeatKey  = IntCoding.IndexStringToCode(true, stringMultipleRepeat);
 
             int  keyThreshold = 0;
             if (mdictKeyCounterLeft.ContainsKey(highRepeatKey))

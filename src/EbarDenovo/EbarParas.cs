@@ -199,7 +199,7 @@ namespace GardaNix.EbarDenovo
         {
             int averSize = readLen + (int)distCounter.averageDi;
 
-            double deltaSize = Math.Sqrt((double)distCounter.varianceDi );
+            double deltaSize = Math.Sqrt(distCounter.varianceDi );
             int spread = (int)(deltaSize * 3.2906);   // 99.9% scale for estimating 
             maxInsertLen = averSize + spread;
             minInsertLen = averSize - spread;
@@ -299,7 +299,7 @@ namespace GardaNix.EbarDenovo
                                     minInsertLen = 0;
                                 }
 
-                                this.maxInsertLen = (int)(insertLength * 2);
+                                this.maxInsertLen = insertLength * 2;
                                 nCount ++;
                             }
                             break;

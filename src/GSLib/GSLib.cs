@@ -277,9 +277,7 @@ namespace GardaNix.GSLib
             }
             else if (stat[1] == maxValue)
             {
-                int maxIndex_1 = previous;
-
-                if (maxIndex_1 == 1)
+                if (previous == 1)
                 {
                     select = 1;
                 }
@@ -294,9 +292,7 @@ namespace GardaNix.GSLib
             }
             else if (stat[2] == maxValue)
             {
-                int maxIndex_1 = previous;
-
-                if (maxIndex_1 == 2)
+                if (previous == 2)
                 {
                     select = 2;
                 }
@@ -312,9 +308,7 @@ namespace GardaNix.GSLib
             }
             else if (stat[3] == maxValue)
             {
-                int maxIndex_1 = previous;
-
-                if (maxIndex_1 == 3)
+                if (previous == 3)
                 {
                     select = 3;
                 }
@@ -433,7 +427,7 @@ namespace GardaNix.GSLib
             }
             else
             {
-                int nSmaller = (int)Math.Ceiling(0.618 * (double)total);
+                int nSmaller = (int)Math.Ceiling(0.618 * total);
 
                 if (stat[select] >= nSmaller)
                 {

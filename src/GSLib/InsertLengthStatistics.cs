@@ -19,8 +19,7 @@ namespace GardaNix.GSLib
             numDi++;
 
             if (maxDi < distance) maxDi = distance; if (minDi > distance) minDi = distance;
-            double iscast = distance;
-            sumDi += iscast;
+            sumDi += distance;
 
         }
 
