@@ -307,8 +307,8 @@ namespace GardaNix.EbarDenovo
 
 
             int outputUnit = 100000;
-            int totalSpotOld = 0;
-            int validSpotOld = 0;
+            int totalSpot = 0;
+            int validSpot = 0;
 
             for (int i0 = 0; i0 < paras.listReadSource.Count; i0++)
             {
@@ -324,12 +324,12 @@ namespace GardaNix.EbarDenovo
                 while (lineIn0 != null && lineIn1 != null)
                 {
                     readSource.nSpots++;
-                    totalSpotOld++;
+                    totalSpot++;
                     int L = 0, R = 0;
 
                     if (readSource.nSpots % outputUnit == 0)
                     {
-                        writer.Write("{0} ", totalSpotOld / outputUnit);
+                        writer.Write("{0} ", totalSpot / outputUnit);
                     }
 
                     int codeL,codeR;
@@ -341,7 +341,7 @@ namespace GardaNix.EbarDenovo
                         if (kpR > 0) lineIn1 = KeyShift(kpR, lineIn1);
 
                         readSource.nValidSpots++;
-                        validSpotOld++;
+                        validSpot++;
 
                         int cmpResult = CompareToRC(lineIn0);
                         L = dh.readMap.MapTo(lineIn0, cmpResult);
@@ -407,7 +407,7 @@ namespace GardaNix.EbarDenovo
 
                 rawReaderL.Finish();
                 rawReaderR.Finish();
-                dh.spotCount = totalSpotOld;
+                dh.spotCount = totalSpot;
                 dh.pairCount = mapPairDirectional.MapCount;
                 writer.WriteLine(" EOF");
             }
