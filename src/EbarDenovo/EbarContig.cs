@@ -4163,7 +4163,7 @@ namespace GardaNix.EbarDenovo
             clone.startID = startID;
             clone.groupID = groupID ;
 
-            clone.sequence = String.Copy ( sequence );
+            clone.sequence = sequence;
             clone.readFoundPool = new Dictionary<int,int>( readFoundPool );
             clone.readAlignedPool = new Dictionary<int,int>( readAlignedPool );
             clone.dictForseeRight = new Dictionary<int,int> ( dictForseeRight );
